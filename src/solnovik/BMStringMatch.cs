@@ -12,7 +12,7 @@ namespace solnovik {
 		/*****************************************************************************************************/
 
 		public static int search(StringBuilder text, String pattern, int startIndex){
-			// Scans from the start of text and returns the index of the first occurrence of
+			// Scans from startIndex and returns the index of the first occurrence of
 			// pattern, or -1. An empty pattern returns 0. A pattern longer than the text returns
 			// -1 without any comparison.
 			int n = text.Length;
@@ -31,7 +31,7 @@ namespace solnovik {
 			int offsetToStartOfPattern = 0;
 			int textIndex = 0;
 			try{
-				offsetToStartOfText = p;
+				offsetToStartOfText = startIndex + p;
 				while (offsetToStartOfText < n){
 					offsetToStartOfPattern = p;
 					textIndex = offsetToStartOfText;
@@ -71,7 +71,7 @@ namespace solnovik {
 			int offsetToStartOfPattern = 0;
 			int textIndex = 0;
 			try{
-				offsetToStartOfText = p;
+				offsetToStartOfText = startIndex + p;
 				// endIndex replaces the text length as the bound. Alignments whose last pattern
 				// character falls at or past endIndex are never tried.
 				while (offsetToStartOfText < endIndex){

@@ -103,7 +103,7 @@ namespace solnovik
             int ccIndex;
             // These control words end with a delimiting space. That space is removed first so the
             // replacement escape joins directly with the following text.
-            if(token.Equals("\\endash") || token.Equals("\\emdash") || token.Equals("\\rquote") || token.Equals("\\bullet"))
+            if(token.Equals("\\endash") || token.Equals("\\emdash") || token.Equals("\\lquote") || token.Equals("\\rquote") || token.Equals("\\bullet"))
                 rtfText.Replace(" ", "", index + token.Length, 1);
             ccIndex = getCodeMapIndex(codeMap, token);
                
@@ -398,6 +398,7 @@ namespace solnovik
         
         static void Main(string[] args)
         {
+            foreach(string inFile in args) new SolnoVikTransformer(inFile);
         }
     }
 }
