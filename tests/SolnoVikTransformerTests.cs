@@ -21,7 +21,7 @@ public class SolnoVikTransformerTests
             @"{\rtf1\ansi\deff0{\fonttbl{\f0\fswiss Arial;}{\f1\fnil\fcharset2 Wingdings;}" +
             @"{\f2\fnil\fcharset2 Solnovik  Primary;}{\f3\fnil\fcharset2 Washrax Secondary;}" +
             @"{\f4\fnil AEthiopia Set I;}{\f5\fnil AEthiopia Set II;}}" + "\n" +
-            @"{\f0 Hello}{\f1 \'41}{\f2 \'41\'42}{\f3 \'41\'30}{\f4 ABC\endash y A\lquote x}{\f5 AB12}}");
+            @"{\f0 Hello}{\f1 \'41}{\f2 \'41\'42\endash y}{\f3 \'41\'30}{\f4 ABC\'81\endash y A\lquote x}{\f5 AB12}}");
 
         new SolnoVikTransformer(path);
 
@@ -30,8 +30,8 @@ public class SolnoVikTransformerTests
             @"{\rtf1\ansi\deff0{\fonttbl{\f0\fswiss Arial;}{\f1\fnil\fcharset2 Wingdings;}" +
             @"{\f2\fnil\fcharset0 Ethiopic SolnoVik SemiBold;}{\f3\fnil\fcharset0 Ethiopic SolnoVik SemiBold;}" +
             @"{\f4\fnil Ethiopic SolnoVik SemiBold;}{\f5\fnil Ethiopic SolnoVik SemiBold;}}" + "\n" +
-            @"{\f0 Hello}{\f1 \'41}{\f2 \u4608\'3f\u4609\'3f}{\f3 \u4624\'3f\u4988\'3f}" +
-            @"{\f4 \u4608\'3f\u4609\'3f\u4610\'3f\u4756\'3f\u4705\'3f \u4608\'3f\u4734\'3f\u4704\'3f}" +
+            @"{\f0 Hello}{\f1 \'41}{\f2 \u4608\'3f\u4609\'3f\endash y}{\f3 \u4624\'3f\u4988\'3f}" +
+            @"{\f4 \u4608\'3f\u4609\'3f\u4610\'3f\'81\u4756\'3f\u4705\'3f \u4608\'3f\u4734\'3f\u4704\'3f}" +
             @"{\f5 \u4624\'3f\u4625\'3f\u4969\'3f\u4970\'3f}}", output);
         Directory.Delete(dir, true);
     }

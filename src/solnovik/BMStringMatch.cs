@@ -4,10 +4,9 @@ using System.Text;
 namespace solnovik {
 	class BMStringMatch{
 		/// <summary>
-		/// The skip table is indexed directly by char code. Any pattern or text character at or
-		/// above this value throws IndexOutOfRangeException, and the catch turns that into -1.
+		/// The skip table is indexed directly by char code, so it has a slot for every char value.
 		/// </summary>
-		static int MAXCHARS = 1000;
+		static int MAXCHARS = 65536;
 		
 		/*****************************************************************************************************/
 
@@ -45,7 +44,7 @@ namespace solnovik {
 						// the +1.
 						return textIndex + 1; // return match start index
 					}
-					offsetToStartOfText += skip[(int)text[offsetToStartOfText]];
+					offsetToStartOfText = textIndex + Math.Max(p + 1 - offsetToStartOfPattern, skip[(int)text[textIndex]]);
 				}
 			}catch(Exception e){
 				// Any exception is printed to the console and reported as -1, the same as no
@@ -85,7 +84,7 @@ namespace solnovik {
 					if(offsetToStartOfPattern == -1){
 						return textIndex + 1; // return match start index
 					}
-					offsetToStartOfText += skip[(int)text[offsetToStartOfText]];
+					offsetToStartOfText = textIndex + Math.Max(p + 1 - offsetToStartOfPattern, skip[(int)text[textIndex]]);
 				}
 			}catch(Exception e){
 				Console.WriteLine("BMStringMatch: " + e);

@@ -96,22 +96,24 @@ namespace solnovik
         /// <summary>
         /// Replaces the token at index with its mapped value followed by \'3f. It returns the index
         /// of the last inserted char, so the caller's ptr++ resumes just after the replacement. If
-        /// the token has no mapping, index is returned unchanged.
+        /// the token has no mapping, the text is left as it is and the index of the token's last
+        /// char is returned, so the whole token is skipped.
         /// </summary>
         private int  convertCharControl(StringBuilder rtfText, string token, string [,] codeMap, int index)
         {
             int ccIndex;
-            // These control words end with a delimiting space. That space is removed first so the
-            // replacement escape joins directly with the following text.
-            if(token.Equals("\\endash") || token.Equals("\\emdash") || token.Equals("\\lquote") || token.Equals("\\rquote") || token.Equals("\\bullet"))
-                rtfText.Replace(" ", "", index + token.Length, 1);
             ccIndex = getCodeMapIndex(codeMap, token);
+            // These control words end with a delimiting space. When the token is mapped, that space
+            // is removed first so the replacement escape joins directly with the following text.
+            if(ccIndex >= 0 && (token.Equals("\\endash") || token.Equals("\\emdash") || token.Equals("\\lquote") || token.Equals("\\rquote") || token.Equals("\\bullet")))
+                rtfText.Replace(" ", "", index + token.Length, 1);
                
             if (ccIndex >= 0)
             {
                 rtfText.Replace(codeMap[ccIndex, 0], codeMap[ccIndex, 1] + "\\'3f", index, codeMap[ccIndex, 0].Length);
                 index = index + codeMap[ccIndex, 1].Length - 1 + "\\'3f".Length;
             }
+            else index = index + token.Length - 1;
             return index;
         }
         

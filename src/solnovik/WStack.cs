@@ -39,9 +39,8 @@ namespace solnovik {
 				return rack[top--];
 			}
 			else{
-				// Only T = int or object gets -1 back. For any other T this unboxing cast throws
-				// InvalidCastException.
-				return (T)returnType; // fallback value when the stack is empty
+				// Only T = int or object gets -1 back; any other T gets its default value.
+				return returnType is T ? (T)returnType : default(T); // fallback value when the stack is empty
 			}
 		}
 		
