@@ -35,7 +35,6 @@ namespace solnovik {
 					offsetToStartOfPattern = p;
 					textIndex = offsetToStartOfText;
 					while (offsetToStartOfPattern >= 0 && pattern[offsetToStartOfPattern] == text[textIndex]){
-						offsetToStartOfText++;
 						offsetToStartOfPattern--;
 						textIndex--;
 					}
@@ -77,7 +76,6 @@ namespace solnovik {
 					offsetToStartOfPattern = p;
 					textIndex = offsetToStartOfText;
 					while (offsetToStartOfPattern >= 0 && pattern[offsetToStartOfPattern] == text[textIndex]){
-						offsetToStartOfText++;
 						offsetToStartOfPattern--;
 						textIndex--;
 					}

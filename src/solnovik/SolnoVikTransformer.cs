@@ -103,13 +103,13 @@ namespace solnovik
         {
             int ccIndex;
             ccIndex = getCodeMapIndex(codeMap, token);
-            // These control words end with a delimiting space. When the token is mapped, that space
-            // is removed first so the replacement escape joins directly with the following text.
-            if(ccIndex >= 0 && (token.Equals("\\endash") || token.Equals("\\emdash") || token.Equals("\\lquote") || token.Equals("\\rquote") || token.Equals("\\bullet")))
-                rtfText.Replace(" ", "", index + token.Length, 1);
                
             if (ccIndex >= 0)
             {
+                // These control words end with a delimiting space. That space is removed first so the
+                // replacement escape joins directly with the following text.
+                if(token.Equals("\\endash") || token.Equals("\\emdash") || token.Equals("\\lquote") || token.Equals("\\rquote") || token.Equals("\\bullet"))
+                    rtfText.Replace(" ", "", index + token.Length, 1);
                 rtfText.Replace(codeMap[ccIndex, 0], codeMap[ccIndex, 1] + "\\'3f", index, codeMap[ccIndex, 0].Length);
                 index = index + codeMap[ccIndex, 1].Length - 1 + "\\'3f".Length;
             }
