@@ -24,7 +24,7 @@ namespace solnovik {
 			// Later occurrences overwrite earlier ones, so each character keeps its distance from
 			// its last occurrence to the pattern end. For "abca", p = 3: skip['a'] = 0, skip['b']
 			// = 2, skip['c'] = 1, and every other character gets 4.
-			while(i <= p){ skip[(int)pattern[i]] = p - i; i++;} // check text against pattern
+			while(i <= p){ skip[pattern[i]] = p - i; i++;} // check text against pattern
 
 			int offsetToStartOfText = 0;
 			int offsetToStartOfPattern = 0;
@@ -43,7 +43,7 @@ namespace solnovik {
 						// the +1.
 						return textIndex + 1; // return match start index
 					}
-					offsetToStartOfText = textIndex + Math.Max(p + 1 - offsetToStartOfPattern, skip[(int)text[textIndex]]);
+					offsetToStartOfText = textIndex + Math.Max(p + 1 - offsetToStartOfPattern, skip[text[textIndex]]);
 				}
 			}catch(Exception e){
 				// Any exception is printed to the console and reported as -1, the same as no
@@ -63,7 +63,7 @@ namespace solnovik {
 			int i = 0;
 			while(i < MAXCHARS) { skip[i] = p + 1; i++;} // modify default once chracter of the pattern matches
 			i = 0;
-			while(i <= p){ skip[(int)pattern[i]] = p - i; i++;} // check text against pattern
+			while(i <= p){ skip[pattern[i]] = p - i; i++;} // check text against pattern
 
 			int offsetToStartOfText = 0;
 			int offsetToStartOfPattern = 0;
@@ -82,7 +82,7 @@ namespace solnovik {
 					if(offsetToStartOfPattern == -1){
 						return textIndex + 1; // return match start index
 					}
-					offsetToStartOfText = textIndex + Math.Max(p + 1 - offsetToStartOfPattern, skip[(int)text[textIndex]]);
+					offsetToStartOfText = textIndex + Math.Max(p + 1 - offsetToStartOfPattern, skip[text[textIndex]]);
 				}
 			}catch(Exception e){
 				Console.WriteLine("BMStringMatch: " + e);

@@ -77,7 +77,7 @@ namespace solnovik
                 processFontTable(rtfText);
                 convertEthiopicText(rtfText);
                 
-                string outFileName = inFile.Insert(inFile.IndexOf(".rtf"), "_output");                       
+                string outFileName = inFile.Insert(tailIndex, "_output");                       
                 FileStream outFS = new FileStream(outFileName, FileMode.Create, FileAccess.Write);                
                 StreamWriter sw = new StreamWriter(outFS);
                 sw.Write(rtfText.ToString());
@@ -101,8 +101,7 @@ namespace solnovik
         /// </summary>
         private int  convertCharControl(StringBuilder rtfText, string token, string [,] codeMap, int index)
         {
-            int ccIndex;
-            ccIndex = getCodeMapIndex(codeMap, token);
+            int ccIndex = getCodeMapIndex(codeMap, token);
                
             if (ccIndex >= 0)
             {
@@ -207,7 +206,7 @@ namespace solnovik
                 else if(rtfText[searchResult] == '}') curlyBrackes.pop();
                 if(curlyBrackes.getIndex() == -1)
                 {
-                    return searchResult = searchResult+1;
+                    return searchResult+1;
                 }
             }
             return -1;
