@@ -259,10 +259,7 @@ namespace solnovik
                         if(sIndex >= 0)
                         {
                             cft[j, 0] = replace;
-                            // A second search is needed because cft[j,0] was updated while the
-                            // text was not; the original match index would also still be valid.
-                            sIndex = BMStringMatch.search(rtfText, cft[j, 1], groupStart, groupEnd);
-                            if(sIndex >= 0) rtfText.Replace(cft[j,1], cft[j,2], sIndex, cft[j, 1].Length);
+                            rtfText.Replace(cft[j,1], cft[j,2], sIndex, cft[j, 1].Length);
                             sIndex = BMStringMatch.search(rtfText, "\\fnil\\fcharset2", groupStart, groupEnd);
                             // Switching charset 2 to 0 stops readers from treating the renamed
                             // font as a symbol font.
