@@ -252,13 +252,13 @@ namespace solnovik
                     
                     bool hasReplaced = false;
                     int controlType = 0;
-                    String replace = getControl(rtfText, groupStart+1, ref controlType);
+                    String fontControl = getControl(rtfText, groupStart+1, ref controlType);
                     for(int j = 0; j < cft.Length/3; j++)
                     {
                         int sIndex = BMStringMatch.search(rtfText, cft[j, 1], groupStart, groupEnd);
                         if(sIndex >= 0)
                         {
-                            cft[j, 0] = replace;
+                            cft[j, 0] = fontControl;
                             rtfText.Replace(cft[j,1], cft[j,2], sIndex, cft[j, 1].Length);
                             sIndex = BMStringMatch.search(rtfText, "\\fnil\\fcharset2", groupStart, groupEnd);
                             // Switching charset 2 to 0 stops readers from treating the renamed
@@ -273,7 +273,7 @@ namespace solnovik
                         }
                         
                     }
-                    if(!hasReplaced) fontDefList.Add(replace);
+                    if(!hasReplaced) fontDefList.Add(fontControl);
                 }
             }
         

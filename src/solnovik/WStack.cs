@@ -17,12 +17,12 @@ namespace solnovik {
 			rack = new T[size];
 		}
 
-		private object returnType = -1;		// generic type for cast issue;
+		private object emptyValue = -1;		// returned by pop when the stack is empty
 		/// <summary>
 		/// This is the index of the topmost item, -1 when empty, so getIndex returns the count
 		/// minus one.
 		/// </summary>
-		private int top = -1;			// points to next position
+		private int top = -1;			// index of the topmost item
 		private int size = 32;			// max container size;
 		
 		public void push(T item){
@@ -40,7 +40,7 @@ namespace solnovik {
 			}
 			else{
 				// Only T = int or object gets -1 back; any other T gets its default value.
-				return returnType is T ? (T)returnType : default(T); // fallback value when the stack is empty
+				return emptyValue is T ? (T)emptyValue : default(T);
 			}
 		}
 		
