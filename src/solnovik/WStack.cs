@@ -22,7 +22,7 @@ namespace solnovik {
 		/// This is the index of the topmost item, -1 when empty, so getIndex returns the count
 		/// minus one.
 		/// </summary>
-		private int top = -1;			// index of the topmost item
+		private int top = -1;
 		private int size = 32;			// max container size;
 		
 		public void push(T item){
